@@ -68,8 +68,8 @@ namespace GeneXus.Security.API
 
 		void executePrivate( )
 		{
-			// Substring is 1-based, so position Len is the last character.
-			if ( StringUtil.StrCmp(StringUtil.Substring( AV8ScriptPath, StringUtil.Len( AV8ScriptPath), 1), "/") == 0 )
+			// Substring is 1-based, so position Len is the last character. A lone "/" stays.
+			if ( ( StringUtil.Len( AV8ScriptPath) > 1 ) && ( StringUtil.StrCmp(StringUtil.Substring( AV8ScriptPath, StringUtil.Len( AV8ScriptPath), 1), "/") == 0 ) )
 			{
 				AV8ScriptPath = StringUtil.Substring( AV8ScriptPath, 1, StringUtil.Len( AV8ScriptPath)-1);
 			}
