@@ -658,4 +658,114 @@ namespace GeneXus.Security.API {
 		private SdtGAMSessionJSON_SDT AV31GAMSessionJSON_SDT ;
 	}
 
+	public class gamoauth20validaccesscodeandactivetoken__default : DataStoreHelperBase, IDataStoreHelper
+	{
+		public ICursor[] getCursors( )
+		{
+			cursorDefinitions();
+			return new Cursor[] {
+				new ForEachCursor(def[0])
+				,new UpdateCursor(def[1])
+				,new ForEachCursor(def[2])
+				,new UpdateCursor(def[3])
+				,new UpdateCursor(def[4])
+			};
+		}
+
+		private static CursorDef[] def;
+		private void cursorDefinitions( )
+		{
+			if ( def == null )
+			{
+				Object[] prmP00ME2;
+				prmP00ME2 = new Object[] {
+				new ParDef("@AV11CacheRepository__Id",GXType.Int32,9,0) ,
+				new ParDef("@AV8AccessCode",GXType.NVarChar,120,0) ,
+				new ParDef("@AV10Application__Id",GXType.Int64,12,0)
+				};
+				Object[] prmP00ME3;
+				prmP00ME3 = new Object[] {
+				new ParDef("@OGUserAppRevokedDate",GXType.DateTime2,10,5){Nullable=true} ,
+				new ParDef("@OGUserAppStatus",GXType.NVarChar,1,0) ,
+				new ParDef("@AV11CacheRepository__Id",GXType.Int32,9,0) ,
+				new ParDef("@AV8AccessCode",GXType.NVarChar,120,0)
+				};
+				Object[] prmP00ME4;
+				prmP00ME4 = new Object[] {
+				new ParDef("@AV41Sessions_1_repositoryid",GXType.Int32,9,0) ,
+				new ParDef("@AV42Sessions_2_token",GXType.NVarChar,120,0)
+				};
+				Object[] prmP00ME5;
+				prmP00ME5 = new Object[] {
+				new ParDef("@SesEndDate",GXType.DateTime2,10,5) ,
+				new ParDef("@AV41Sessions_1_repositoryid",GXType.Int32,9,0) ,
+				new ParDef("@AV42Sessions_2_token",GXType.NVarChar,120,0)
+				};
+				Object[] prmP00ME6;
+				prmP00ME6 = new Object[] {
+				new ParDef("@SesOauthTokenExpires",GXType.Int32,9,0){Nullable=true} ,
+				new ParDef("@SesOauthTokenMaxRenew",GXType.Int16,4,0){Nullable=true} ,
+				new ParDef("@SesRefreshToken",GXType.NVarChar,40,0) ,
+				new ParDef("@SesAppTokenExp",GXType.DateTime2,10,5){Nullable=true} ,
+				new ParDef("@SesLastAcc",GXType.DateTime2,10,5) ,
+				new ParDef("@AV41Sessions_1_repositoryid",GXType.Int32,9,0) ,
+				new ParDef("@AV42Sessions_2_token",GXType.NVarChar,120,0)
+				};
+				def= new CursorDef[] {
+					new CursorDef("P00ME2", "SELECT TOP 1 [OGUserAppStatus], [AppId], [OGUserAppCode], [RepId], [OGUserAppRevokedDate], [OGUserAppExpire], [OGUserAppSesToken], [UserGUID] FROM gam.[OauthGrantUserApp] WHERE ([RepId] = @AV11CacheRepository__Id) AND ([OGUserAppCode] = @AV8AccessCode) AND ([AppId] = @AV10Application__Id) ORDER BY [RepId], [OGUserAppCode] ",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKWARNING, false, this,prmP00ME2,1, GxCacheFrequency.OFF ,false,true )
+					,new CursorDef("P00ME3", "UPDATE gam.[OauthGrantUserApp] SET [OGUserAppRevokedDate]=@OGUserAppRevokedDate, [OGUserAppStatus]=@OGUserAppStatus  WHERE [RepId] = @AV11CacheRepository__Id and [OGUserAppCode] = @AV8AccessCode", GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKWARNING,prmP00ME3)
+					,new CursorDef("P00ME4", "SELECT TOP 1 [SesSts], [SesToken], [RepId], [UserGUID], [SesAppTokenExp], [SesOauthScope], [SesExtToken], [SesExtToken2], [SesExtToken3], [SesJson] FROM gam.[Session] WHERE ([RepId] = @AV41Sessions_1_repositoryid) AND ([SesToken] = @AV42Sessions_2_token) ORDER BY [RepId], [SesToken] ",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKWARNING, false, this,prmP00ME4,1, GxCacheFrequency.OFF ,false,true )
+					,new CursorDef("P00ME5", "UPDATE gam.[Session] SET [SesEndDate]=@SesEndDate  WHERE [RepId] = @AV41Sessions_1_repositoryid and [SesToken] = @AV42Sessions_2_token", GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKWARNING,prmP00ME5)
+					,new CursorDef("P00ME6", "UPDATE gam.[Session] SET [SesOauthTokenExpires]=@SesOauthTokenExpires, [SesOauthTokenMaxRenew]=@SesOauthTokenMaxRenew, [SesRefreshToken]=@SesRefreshToken, [SesAppTokenExp]=@SesAppTokenExp, [SesLastAcc]=@SesLastAcc  WHERE [RepId] = @AV41Sessions_1_repositoryid and [SesToken] = @AV42Sessions_2_token", GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKWARNING,prmP00ME6)
+				};
+			}
+		}
+
+		public void getResults( int cursor ,
+								IFieldGetter rslt ,
+								Object[] buf )
+		{
+			switch ( cursor )
+			{
+				case 0 :
+					((string[]) buf[0])[0] = rslt.getString(1, 1);
+					((long[]) buf[1])[0] = rslt.getLong(2);
+					((string[]) buf[2])[0] = rslt.getString(3, 120);
+					((int[]) buf[3])[0] = rslt.getInt(4);
+					((DateTime[]) buf[4])[0] = rslt.getGXDateTime(5);
+					((bool[]) buf[5])[0] = rslt.wasNull(5);
+					((DateTime[]) buf[6])[0] = rslt.getGXDateTime(6);
+					((bool[]) buf[7])[0] = rslt.wasNull(6);
+					((string[]) buf[8])[0] = rslt.getString(7, 120);
+					((bool[]) buf[9])[0] = rslt.wasNull(7);
+					((string[]) buf[10])[0] = rslt.getString(8, 40);
+					return;
+				case 2 :
+					((string[]) buf[0])[0] = rslt.getString(1, 1);
+					((string[]) buf[1])[0] = rslt.getString(2, 120);
+					((int[]) buf[2])[0] = rslt.getInt(3);
+					((string[]) buf[3])[0] = rslt.getString(4, 40);
+					((bool[]) buf[4])[0] = rslt.wasNull(4);
+					((DateTime[]) buf[5])[0] = rslt.getGXDateTime(5);
+					((bool[]) buf[6])[0] = rslt.wasNull(5);
+					((string[]) buf[7])[0] = rslt.getString(6, 400);
+					((bool[]) buf[8])[0] = rslt.wasNull(6);
+					((string[]) buf[9])[0] = rslt.getString(7, 120);
+					((string[]) buf[10])[0] = rslt.getString(8, 2000);
+					((bool[]) buf[11])[0] = rslt.wasNull(8);
+					((string[]) buf[12])[0] = rslt.getString(9, 2000);
+					((bool[]) buf[13])[0] = rslt.wasNull(9);
+					((string[]) buf[14])[0] = rslt.getString(10, 4000);
+					((bool[]) buf[15])[0] = rslt.wasNull(10);
+					return;
+			}
+		}
+
+		public override string getDataStoreName( )
+		{
+			return "GAM";
+		}
+
+	}
+
 }
