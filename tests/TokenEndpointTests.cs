@@ -16,6 +16,7 @@ using Xunit;
 public class TokenEndpointTests
 {
 	private const string Exchange = "grant_type=authorization_code&code=code1&client_id=client1&client_secret=secret1&redirect_uri=https://app/cb";
+	private const string Refresh = "grant_type=refresh_token&client_id=client1&client_secret=secret1&refresh_token=";
 
 	public TokenEndpointTests( )
 	{
@@ -101,14 +102,14 @@ public class TokenEndpointTests
 	[Fact]
 	public void RefreshTokenRenewsTheSessionOnce( )
 	{
-		string refresh = "grant_type=refresh_token&client_id=client1&client_secret=secret1&refresh_token=" + (string)Json(Request(Exchange), 200)["refresh_token"];
+		string refresh = Refresh + (string)Json(Request(Exchange), 200)["refresh_token"];
 		JsonNode token = Json(Request(refresh), 200);
 		Assert.NotEqual("token1", (string)token["access_token"]);
 		Assert.Equal((string)token["access_token"] + "|" + (string)token["refresh_token"] + "|1", Sql("SELECT [SesToken] || '|' || [SesRefreshToken] || '|' || [SesOauthTokenMaxRenew] FROM gam.[Session]"));
 		Assert.Equal((1800, "openid", "user1"), ((int)token["expires_in"], (string)token["scope"], (string)token["user_guid"]));
 		Assert.Equal(106, (int)Json(Request(refresh), 417)["code"]);
 		Sql("UPDATE gam.[Session] SET [SesOauthTokenMaxRenew] = 0");
-		Assert.Equal(108, (int)Json(Request("grant_type=refresh_token&client_id=client1&client_secret=secret1&refresh_token=" + (string)token["refresh_token"]), 417)["code"]);
+		Assert.Equal(108, (int)Json(Request(Refresh + (string)token["refresh_token"]), 417)["code"]);
 	}
 
 	[Theory]
@@ -119,7 +120,7 @@ public class TokenEndpointTests
 	public void RefreshTokenUniqueByUserGoesThroughTheGrant( string change, int result, int grants )
 	{
 		Sql("UPDATE gam.[Application] SET [AppClientAccessUniqueByUser] = 1; UPDATE gam.[Session] SET [SesRefreshToken] = 'r1', [SesOauthTokenMaxRenew] = 2; UPDATE gam.[OauthGrantUserApp] SET [OGUserAppRefreshToken] = 'r1';" + change);
-		(int Status, string Body) reply = Request("grant_type=refresh_token&client_id=client1&client_secret=secret1&refresh_token=r1");
+		(int Status, string Body) reply = Request(Refresh + "r1");
 		if ( result == 200 )
 		{
 			JsonNode token = Json(reply, 200);
