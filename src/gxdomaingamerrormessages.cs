@@ -3,7 +3,7 @@ using GeneXus.Application;
 namespace GeneXus.Programs.genexussecuritycommon
 {
 	/// <summary>
-	/// The GAM error codes and their descriptions; %1 marks where a caller fills in a value.
+	/// The error codes and their descriptions; %1 marks where a caller fills in a value.
 	/// </summary>
 	public class gxdomaingamerrormessages
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's application context: only the members that src/ calls.
+// Stand-in for the runtime's application context: only the members that src/ calls.
 using System;
 using System.Globalization;
 using GeneXus.Data;

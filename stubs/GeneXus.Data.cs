@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's data layer and for the SQL Server database: the store opens
+// Stand-in for the runtime's data layer and for the SQL Server database: the store opens
 // SQLite through Microsoft.Data.Sqlite and runs the cursors' SQL there, rewriting only what SQLite
 // lacks (SELECT TOP n and WITH (NOLOCK)).
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's encryption: keys of 32 hex digits, AES-128 in ECB mode with
+// Stand-in for the runtime's encryption: keys of 32 hex digits, AES-128 in ECB mode with
 // PKCS7 padding, UTF-8 text and Base64 results.
 using System;
 using System.Security.Cryptography;

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's HTTP request and response: they read and write the ASP.NET Core
+// Stand-in for the runtime's HTTP request and response: they read and write the ASP.NET Core
 // request that the context serves.
 using System.Text;
 using GeneXus.Application;

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's procedure base classes: only the members that src/ calls.
+// Stand-in for the runtime's procedure base classes: only the members that src/ calls.
 using System;
 using System.Threading;
 using GeneXus.Application;

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime's utilities: only the members that src/ calls.
+// Stand-in for the runtime's utilities: only the members that src/ calls.
 // Strings read null as "", positions and collection indexes are 1-based.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the GeneXus runtime: namespaces that src/ imports but takes no type from.
+// Stand-in for the runtime: namespaces that src/ imports but takes no type from.
 namespace GeneXus.Data.ADO { }
 namespace GeneXus.Data.NTier.ADO { }
 namespace GeneXus.Procs { }
