@@ -236,9 +236,12 @@ namespace GeneXus.Security.API
     AV31Errors.Add(AV30Error, 0);
     if (true) return;
    }
-   // This call overwrites AV31Errors through its out parameter. Errors collected above are
-   // therefore replaced, except for the content-type error, which returns before this point.
-   new gamgetrepositoryandsetconnection(context ).execute(  false, ref  AV74GUIDRepository, out  AV28CacheRepository, out  AV31Errors) ;
+   // This call overwrites AV31Errors through its out parameter, so it runs only when no error
+   // was collected above; a method error is then answered below.
+   if ( AV31Errors.Count == 0 )
+   {
+    new gamgetrepositoryandsetconnection(context ).execute(  false, ref  AV74GUIDRepository, out  AV28CacheRepository, out  AV31Errors) ;
+   }
    if ( AV28CacheRepository.gxTpr_Enabletracing > 0 )
    {
     context.StatusMessage( "GAMTrace-==+++GAMOauth20GetAccessToken ====== START ---" );
@@ -251,7 +254,7 @@ namespace GeneXus.Security.API
    {
     new gamvalidrepositoryoauthprotocolenable(context ).execute(  AV28CacheRepository,  3, out  AV31Errors) ;
    }
-   // Repository or protocol failures are answered here with 401 and returnInSub set.
+   // Method, repository or protocol failures are answered here with 401 and returnInSub set.
    // executePrivate then stops before any other routine runs and before the 417 default can apply.
    if ( AV31Errors.Count > 0 )
    {

@@ -205,7 +205,9 @@ namespace GeneXus.Security.API {
 				{
 					// Already revoked, so the code is being replayed. Blanking the token and user
 					// id makes the session lookup in S121 find nothing and report error 16, while
-					// the update below rewrites the revoked date with the value already stored.
+					// the update below rewrites the revoked date and status with the values
+					// already stored.
+					AV18OGUserAppStatus = A1033OGUserAppStatus;
 					AV9Token = "";
 					AV23UserGUID = "";
 				}
@@ -337,10 +339,14 @@ namespace GeneXus.Security.API {
 						AV28GAMGetUserDataValid_SDT.gxTpr_Isactive = true;
 						AV28GAMGetUserDataValid_SDT.gxTpr_Isactive = true;
 						AV28GAMGetUserDataValid_SDT.gxTpr_Issamenamespace = true;
-						// Like the parent check above, this call overwrites AV13Errors. Errors it
-						// reports are not checked before the session update and token issue below,
-						// which still run.
+						// Like the parent check above, this call overwrites AV13Errors. A user that
+						// fails the validity filter ends the routine here, before the session update
+						// and token issue below.
 						new gamgetuserdata(context ).execute(  AV11CacheRepository,  AV22SesUserGUID,  AV28GAMGetUserDataValid_SDT, ref  AV29User, out  AV13Errors) ;
+						if ( AV13Errors.Count > 0 )
+						{
+							if (true) return;
+						}
 						// The security policy expresses the OAuth token lifetime in minutes. Zero
 						// leaves the new expiry at MinValue and skips refresh token renewal, so
 						// AV27RefreshToken keeps its initial empty value.

@@ -78,7 +78,8 @@ namespace GeneXus.Security.API
 		void executePrivate( )
 		{
 			AV9DirectoryPath = StringUtil.Trim( AV23pDirectoryPath);
-			// "." is treated as no directory, so the file name becomes just "connection.gam".
+			// "." is treated as no directory, so outside a web application the file name becomes
+			// just "connection.gam".
 			if ( StringUtil.StrCmp(AV9DirectoryPath, ".") == 0 )
 			{
 				AV9DirectoryPath = "";
@@ -87,9 +88,9 @@ namespace GeneXus.Security.API
 			{
 				if ( new gamiswebapplication(context).executeUdp( ) )
 				{
-					// The web-application path is computed but not used when the file name is
-					// built below.
+					// A web application keeps the file in the WEB-INF folder of its physical path.
 					AV26WebInfPath = AV25File.Separator + "WEB-INF";
+					AV9DirectoryPath = context.GetPhysicalPath().TrimEnd(AV25File.Separator[0]) + AV26WebInfPath;
 				}
 			}
 			AV10FileName = AV9DirectoryPath;

@@ -57,6 +57,10 @@ public class LibraryTests
 			Assert.Equal("<xml/>", File.ReadAllText(file));
 			File.Delete(file);
 		}
+		string webInf = Directory.CreateDirectory(Path.Combine(context.GetPhysicalPath(), "WEB-INF")).FullName;
+		File.Delete(Path.Combine(webInf, "connection.gam"));
+		new gamsaveconnectiongamtodir(new GxContext { HttpContext = new DefaultHttpContext() }).execute(".", "<xml/>", out GXBaseCollection<SdtErrorSDT> web);
+		Assert.Equal("<xml/>", File.ReadAllText(Path.Combine(webInf, "connection.gam")));
 		new gamsaveconnectiongamtodir(context).execute(dir + "/missing", "<xml/>", out GXBaseCollection<SdtErrorSDT> failed);
 		Assert.Equal(26, failed.Item(1).gxTpr_Code);
 		Assert.Contains(dir + "/missing/connection.gam", failed.Item(1).gxTpr_Message);

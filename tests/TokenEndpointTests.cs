@@ -74,9 +74,9 @@ public class TokenEndpointTests
 	[InlineData("UPDATE gam.[OauthGrantUserApp] SET [OGUserAppExpire] = '2000-01-01'", 134, "SELECT [OGUserAppStatus] FROM gam.[OauthGrantUserApp]", "F")]
 	[InlineData("UPDATE gam.[Session] SET [SesAppTokenExp] = '2000-01-01'", 13, "SELECT [SesEndDate] IS NOT NULL FROM gam.[Session]", "1")]
 	[InlineData("UPDATE gam.[Session] SET [UserGUID] = 'user2'", 121, "SELECT [SesRefreshToken] IS NULL FROM gam.[Session]", "1")]
-	[InlineData("UPDATE gam.[User] SET [UserIsDeleted] = 1", 20, "SELECT [OGUserAppStatus] FROM gam.[OauthGrantUserApp]", "C")]
-	[InlineData("UPDATE gam.[User] SET [UserIsActive] = 0", 19, "SELECT [OGUserAppStatus] FROM gam.[OauthGrantUserApp]", "C")]
-	[InlineData("UPDATE gam.[User] SET [UserNameSpace] = 'other'", 21, "SELECT [OGUserAppStatus] FROM gam.[OauthGrantUserApp]", "C")]
+	[InlineData("UPDATE gam.[User] SET [UserIsDeleted] = 1", 20, "SELECT [OGUserAppStatus] || ([SesRefreshToken] IS NULL) FROM gam.[OauthGrantUserApp], gam.[Session]", "C1")]
+	[InlineData("UPDATE gam.[User] SET [UserIsActive] = 0", 19, "SELECT [OGUserAppStatus] || ([SesRefreshToken] IS NULL) FROM gam.[OauthGrantUserApp], gam.[Session]", "C1")]
+	[InlineData("UPDATE gam.[User] SET [UserNameSpace] = 'other'", 21, "SELECT [OGUserAppStatus] || ([SesRefreshToken] IS NULL) FROM gam.[OauthGrantUserApp], gam.[Session]", "C1")]
 	[InlineData("UPDATE gam.[Repository] SET [SecPolId] = 9", 22, "SELECT [SesRefreshToken] IS NULL FROM gam.[Session]", "1")]
 	[InlineData("UPDATE gam.[Session] SET [SesExtToken] = 'parent'", 16, "SELECT [SesRefreshToken] IS NULL FROM gam.[Session]", "1")]
 	public void AuthorizationCodeRefusals( string change, int code, string query, string expected )
