@@ -58,7 +58,7 @@ namespace GeneXus.Security.API
    initialize();
    if (string.IsNullOrEmpty(StringUtil.RTrim( context.GetCookie( "GX_SESSION_ID"))))
    {
-    gxcookieaux = context.SetCookie( "GX_SESSION_ID", Encrypt64( GeneXus.Encryption.Crypto.GetEncryptionKey( ), GeneXus.Encryption.Crypto.GetServerKey( )), "", DateTime.MinValue, "", (int)(context.GetHttpSecure( )));
+    gxcookieaux = context.SetCookie( "GX_SESSION_ID", Encrypt64( GeneXus.Encryption.Crypto.GetEncryptionKey( ), GeneXus.Encryption.Crypto.GetServerKey( )), "", DateTime.MinValue, "", context.GetHttpSecure( ));
    }
    GXKey = Decrypt64( context.GetCookie( "GX_SESSION_ID"), GeneXus.Encryption.Crypto.GetServerKey( )) ;
    if ( nGotPars == 0 )
@@ -161,8 +161,8 @@ namespace GeneXus.Security.API
    {
     if ( AV53StatusCode == 0 )
     {
-     AV53StatusCode = (short)(417);
-     AV87StringResponse = ((SdtErrorSDT)AV31Errors.Item(1)).ToJSonString(false, true);
+     AV53StatusCode = 417;
+     AV87StringResponse = AV31Errors.Item(1).ToJSonString(false, true);
     }
    }
    S121 ();
@@ -221,7 +221,7 @@ namespace GeneXus.Security.API
    {
     AV30Error = new SdtErrorSDT(context);
     AV30Error.gxTpr_Code = 48;
-    AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV30Error.gxTpr_Code));
+    AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV30Error.gxTpr_Code);
     AV31Errors.Add(AV30Error, 0);
    }
    AV77ContentType = AV39HttpRequest.GetHeader("Content-Type");
@@ -232,7 +232,7 @@ namespace GeneXus.Security.API
    {
     AV30Error = new SdtErrorSDT(context);
     AV30Error.gxTpr_Code = 60;
-    AV30Error.gxTpr_Message = StringUtil.Format( GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV30Error.gxTpr_Code)), "ContentType", "", "", "", "", "", "", "", "");
+    AV30Error.gxTpr_Message = StringUtil.Format( GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV30Error.gxTpr_Code), "ContentType", "", "", "", "", "", "", "", "");
     AV31Errors.Add(AV30Error, 0);
     if (true) return;
    }
@@ -258,8 +258,8 @@ namespace GeneXus.Security.API
    // executePrivate then stops before any other routine runs and before the 417 default can apply.
    if ( AV31Errors.Count > 0 )
    {
-    AV53StatusCode = (short)(401);
-    AV87StringResponse = ((SdtErrorSDT)AV31Errors.Item(1)).ToJSonString(false, true);
+    AV53StatusCode = 401;
+    AV87StringResponse = AV31Errors.Item(1).ToJSonString(false, true);
     S121 ();
     if (returnInSub) return;
     context.nUserReturn = 1;
@@ -314,9 +314,9 @@ namespace GeneXus.Security.API
    // A zero status means no earlier step chose one, so the reply is sent as 200.
    if ( AV53StatusCode == 0 )
    {
-    AV53StatusCode = (short)(200);
+    AV53StatusCode = 200;
    }
-   AV40HttpResponse.Response.StatusCode = (int)(AV53StatusCode);
+   AV40HttpResponse.Response.StatusCode = AV53StatusCode;
    // The JSON content type is added only for non-Ajax requests.
    if ( ! context.isAjaxRequest( ) )
    {
@@ -358,7 +358,7 @@ namespace GeneXus.Security.API
     {
      AV30Error = new SdtErrorSDT(context);
      AV30Error.gxTpr_Code = 116;
-     AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV30Error.gxTpr_Code));
+     AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV30Error.gxTpr_Code);
      AV31Errors.Add(AV30Error, 0);
     }
    }
@@ -389,7 +389,7 @@ namespace GeneXus.Security.API
    {
     AV30Error = new SdtErrorSDT(context);
     AV30Error.gxTpr_Code = 292;
-    AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV30Error.gxTpr_Code));
+    AV30Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV30Error.gxTpr_Code);
     AV31Errors.Add(AV30Error, 0);
    }
    if ( AV28CacheRepository.gxTpr_Enabletracing > 0 )

@@ -98,7 +98,7 @@ namespace GeneXus.Security.API {
 			if ( AV11CacheRepository.gxTpr_Enabletracing > 0 )
 			{
 				context.StatusMessage( "GAMTrace-==+++GAMOauth20ValidAccessCodeAndActiveToken ====== START ---") ;
-				context.StatusMessage( "GAMTrace-&Parm1:"+StringUtil.Str( (decimal)(AV11CacheRepository.gxTpr_Id), 9, 0));
+				context.StatusMessage( "GAMTrace-&Parm1:"+StringUtil.Str( AV11CacheRepository.gxTpr_Id, 9, 0));
 				context.StatusMessage( "GAMTrace-&Parm2:"+AV10Application.ToJSonString(false, true));
 				// Secrets in trace output are reduced to "****", or to empty when there is no
 				// value, so tracing never prints the code or any token.
@@ -351,7 +351,7 @@ namespace GeneXus.Security.API {
 						// leaves the new expiry at MinValue and skips refresh token renewal, so
 						// AV27RefreshToken keeps its initial empty value.
 						AV24SesOauthTokenExpires = AV25SecurityPolicy.gxTpr_Oauthtokenexpire;
-						AV19SesAppTokenExp = (DateTime)(DateTime.MinValue);
+						AV19SesAppTokenExp = DateTime.MinValue;
 						if ( AV25SecurityPolicy.gxTpr_Oauthtokenexpire != 0 )
 						{
 							// Minutes are converted to seconds for TAdd. For example, a policy of
@@ -476,7 +476,7 @@ namespace GeneXus.Security.API {
 		{
 			AV14GAMOauth20AccessTokenSDT = new SdtOauth20AccessTokenSDT(context);
 			AV13Errors = new GXBaseCollection<SdtErrorSDT>( context, "ErrorSDT", "genexus.security");
-			AV15Now = (DateTime)(DateTime.MinValue);
+			AV15Now = DateTime.MinValue;
 			scmdbuf = "";
 			P00ME2_A1033OGUserAppStatus = new string[] {""} ;
 			P00ME2_A131AppId = new long[1] ;
@@ -492,12 +492,12 @@ namespace GeneXus.Security.API {
 			P00ME2_n286UserGUID = new bool[] {false} ;
 			A1033OGUserAppStatus = "";
 			A901OGUserAppCode = "";
-			A906OGUserAppRevokedDate = (DateTime)(DateTime.MinValue);
-			A1032OGUserAppExpire = (DateTime)(DateTime.MinValue);
+			A906OGUserAppRevokedDate = DateTime.MinValue;
+			A1032OGUserAppExpire = DateTime.MinValue;
 			A907OGUserAppSesToken = "";
 			A286UserGUID = "";
-			AV17OGUserAppRevokedDate = (DateTime)(DateTime.MinValue);
-			AV16OGUserAppExpire = (DateTime)(DateTime.MinValue);
+			AV17OGUserAppRevokedDate = DateTime.MinValue;
+			AV16OGUserAppExpire = DateTime.MinValue;
 			AV9Token = "";
 			AV23UserGUID = "";
 			AV12Error = new SdtErrorSDT(context);
@@ -523,25 +523,25 @@ namespace GeneXus.Security.API {
 			P00ME4_n1138SesJson = new bool[] {false} ;
 			A82SesSts = "";
 			A276SesToken = "";
-			A892SesAppTokenExp = (DateTime)(DateTime.MinValue);
+			A892SesAppTokenExp = DateTime.MinValue;
 			A1085SesOauthScope = "";
 			A534SesExtToken = "";
 			A1067SesExtToken2 = "";
 			A1127SesExtToken3 = "";
 			A1138SesJson = "";
 			AV22SesUserGUID = "";
-			AV19SesAppTokenExp = (DateTime)(DateTime.MinValue);
+			AV19SesAppTokenExp = DateTime.MinValue;
 			AV30SesOauthScope = "";
 			AV33ParentToken = "";
 			AV34ExternalToken = "";
 			AV31GAMSessionJSON_SDT = new SdtGAMSessionJSON_SDT(context);
 			AV25SecurityPolicy = new SdtSecurityPolicySDT(context);
 			AV26Errors2 = new GXBaseCollection<SdtErrorSDT>( context, "ErrorSDT", "genexus.security");
-			A94SesEndDate = (DateTime)(DateTime.MinValue);
+			A94SesEndDate = DateTime.MinValue;
 			AV28GAMGetUserDataValid_SDT = new SdtGAMGetUserDataValid_SDT(context);
 			AV29User = new SdtUserSDT(context);
 			AV27RefreshToken = "";
-			A87SesLastAcc = (DateTime)(DateTime.MinValue);
+			A87SesLastAcc = DateTime.MinValue;
 			AV32SSORestToken = "";
 			GXt_char1 = "";
 			pr_default = new DataStoreProvider(context, new gamoauth20validaccesscodeandactivetoken__default(),

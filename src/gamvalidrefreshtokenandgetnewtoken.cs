@@ -159,7 +159,7 @@ namespace GeneXus.Security.API
 				{
 					AV11Error = new SdtErrorSDT(context);
 					AV11Error.gxTpr_Code = 106;
-					AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV11Error.gxTpr_Code));
+					AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code);
 					AV12Errors.Add(AV11Error, 0);
 				}
 				if ( AV12Errors.Count == 0 )
@@ -179,7 +179,7 @@ namespace GeneXus.Security.API
 						{
 							AV11Error = new SdtErrorSDT(context);
 							AV11Error.gxTpr_Code = 107;
-							AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV11Error.gxTpr_Code));
+							AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code);
 							AV12Errors.Add(AV11Error, 0);
 						}
 					}
@@ -188,7 +188,7 @@ namespace GeneXus.Security.API
 						// Code 134 is for a grant whose expiry is earlier than AV14Now.
 						AV11Error = new SdtErrorSDT(context);
 						AV11Error.gxTpr_Code = 134;
-						AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV11Error.gxTpr_Code));
+						AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code);
 						AV12Errors.Add(AV11Error, 0);
 					}
 				}
@@ -227,7 +227,7 @@ namespace GeneXus.Security.API
 					AV15Oauth20AccessTokenSDT.gxTpr_Token_type = "Bearer";
 					// The policy value is in minutes and OAuth expires_in is in seconds. For
 					// example, 30 minutes becomes 1800.
-					AV15Oauth20AccessTokenSDT.gxTpr_Expires_in = (long)(AV20Session.gxTpr_Securitypolicy.gxTpr_Oauthtokenexpire*60);
+					AV15Oauth20AccessTokenSDT.gxTpr_Expires_in = AV20Session.gxTpr_Securitypolicy.gxTpr_Oauthtokenexpire*60;
 					AV15Oauth20AccessTokenSDT.gxTpr_Refresh_token = StringUtil.Trim( AV20Session.gxTpr_Refreshtoken);
 					AV15Oauth20AccessTokenSDT.gxTpr_Scope = StringUtil.Trim( AV20Session.gxTpr_Scope);
 					AV15Oauth20AccessTokenSDT.gxTpr_User_guid = StringUtil.Trim( AV20Session.gxTpr_User.gxTpr_Guid);
@@ -257,7 +257,7 @@ namespace GeneXus.Security.API
 						{
 							AV11Error = new SdtErrorSDT(context);
 							AV11Error.gxTpr_Code = 106;
-							AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,(long)(AV11Error.gxTpr_Code));
+							AV11Error.gxTpr_Message = GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code);
 							AV12Errors.Add(AV11Error, 0);
 						}
 					}
@@ -340,18 +340,18 @@ namespace GeneXus.Security.API
 			A912OGUserAppRefreshToken = "";
 			A1033OGUserAppStatus = "";
 			A901OGUserAppCode = "";
-			A1032OGUserAppExpire = (DateTime)(DateTime.MinValue);
-			A906OGUserAppRevokedDate = (DateTime)(DateTime.MinValue);
+			A1032OGUserAppExpire = DateTime.MinValue;
+			A906OGUserAppRevokedDate = DateTime.MinValue;
 			A907OGUserAppSesToken = "";
 			A286UserGUID = "";
 			AV16OGUserAppCode = "";
 			AV17OGUserAppExpire = DateTime.MinValue;
 			AV18OGUserAppRevokedDate = DateTime.MinValue;
 			AV11Error = new SdtErrorSDT(context);
-			AV14Now = (DateTime)(DateTime.MinValue);
+			AV14Now = DateTime.MinValue;
 			AV21SessionPar = new SdtAPISessionParSDT(context);
 			AV22Token = "";
-			A946OGUserAppUpdDate = (DateTime)(DateTime.MinValue);
+			A946OGUserAppUpdDate = DateTime.MinValue;
 			A947OGUserAppUpdUser = "";
 			// The GAM-store helper defines no cursors. All SQL runs through pr_default.
 			pr_gam = new DataStoreProvider(context, new gamvalidrefreshtokenandgetnewtoken__gam(),

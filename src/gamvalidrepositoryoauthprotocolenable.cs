@@ -32,7 +32,7 @@ namespace GeneXus.Security.API
 			{
 				AV11Error = new SdtErrorSDT(context);
 				AV11Error.gxTpr_Code = 5;
-				AV11Error.gxTpr_Message = StringUtil.Format( gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code), StringUtil.Trim( StringUtil.Str( (decimal)(AV9Protocol), 4, 0)), "", "", "", "", "", "", "", "");
+				AV11Error.gxTpr_Message = StringUtil.Format( gxdomaingamerrormessages.getDescription(context,AV11Error.gxTpr_Code), StringUtil.Trim( StringUtil.Str( AV9Protocol, 4, 0)), "", "", "", "", "", "", "", "");
 				AV10Errors.Add(AV11Error, 0);
 			}
 			cleanup();
