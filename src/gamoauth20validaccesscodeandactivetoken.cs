@@ -266,9 +266,7 @@ namespace GeneXus.Security.API {
 				AV19SesAppTokenExp = A892SesAppTokenExp;
 				AV30SesOauthScope = StringUtil.Trim( A1085SesOauthScope);
 				AV33ParentToken = StringUtil.Trim( A534SesExtToken);
-				GXt_char1 = AV34ExternalToken;
-				new gamexternaltokencompose(context ).execute(  A1067SesExtToken2,  A1127SesExtToken3, out  GXt_char1) ;
-				AV34ExternalToken = GXt_char1;
+				new gamexternaltokencompose(context ).execute(  A1067SesExtToken2,  A1127SesExtToken3, out  AV34ExternalToken) ;
 				// The session JSON is kept for its SSO REST token, which decides how the access
 				// token is built.
 				AV31GAMSessionJSON_SDT.FromJSonString(A1138SesJson, null);
@@ -382,15 +380,11 @@ namespace GeneXus.Security.API {
 						// token is built from the composed external token.
 						if ( ! String.IsNullOrEmpty(StringUtil.RTrim( AV31GAMSessionJSON_SDT.gxTpr_Tokenssorest)) )
 						{
-							GXt_char1 = AV32SSORestToken;
-							new gamgenerateexternaltokenssorestserver(context ).execute(  AV11CacheRepository,  AV9Token,  AV33ParentToken,  AV31GAMSessionJSON_SDT.gxTpr_Tokenssorest, out  GXt_char1) ;
-							AV32SSORestToken = GXt_char1;
+							new gamgenerateexternaltokenssorestserver(context ).execute(  AV11CacheRepository,  AV9Token,  AV33ParentToken,  AV31GAMSessionJSON_SDT.gxTpr_Tokenssorest, out  AV32SSORestToken) ;
 						}
 						else
 						{
-							GXt_char1 = AV32SSORestToken;
-							new gamgenerateexternaltokenssorestclient(context ).execute(  AV11CacheRepository,  AV34ExternalToken, out  GXt_char1) ;
-							AV32SSORestToken = GXt_char1;
+							new gamgenerateexternaltokenssorestclient(context ).execute(  AV11CacheRepository,  AV34ExternalToken, out  AV32SSORestToken) ;
 						}
 						if ( AV11CacheRepository.gxTpr_Enabletracing > 0 )
 						{
@@ -443,9 +437,7 @@ namespace GeneXus.Security.API {
 			// a negative value yields an empty refresh token.
 			if ( AV25SecurityPolicy.gxTpr_Oauthtokenmaximumrenovations > 0 )
 			{
-				GXt_char1 = AV27RefreshToken;
-				new gamgeneraterefreshtoken(context ).execute(  AV11CacheRepository,  1, out  GXt_char1) ;
-				AV27RefreshToken = GXt_char1;
+				new gamgeneraterefreshtoken(context ).execute(  AV11CacheRepository,  1, out  AV27RefreshToken) ;
 			}
 			else
 			{
@@ -543,7 +535,6 @@ namespace GeneXus.Security.API {
 			AV27RefreshToken = "";
 			A87SesLastAcc = DateTime.MinValue;
 			AV32SSORestToken = "";
-			GXt_char1 = "";
 			pr_default = new DataStoreProvider(context, new gamoauth20validaccesscodeandactivetoken__default(),
 				new Object[][] {
 					new Object[] {
@@ -589,7 +580,6 @@ namespace GeneXus.Security.API {
 		private string AV22SesUserGUID ;
 		private string AV33ParentToken ;
 		private string AV27RefreshToken ;
-		private string GXt_char1 ;
 		private DateTime AV15Now ;
 		private DateTime A906OGUserAppRevokedDate ;
 		private DateTime A1032OGUserAppExpire ;
