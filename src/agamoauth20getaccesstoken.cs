@@ -215,7 +215,7 @@ namespace GeneXus.Security.API
      context.wjLoc = "" ;
     }
     returnInSub = true;
-    if (true) return;
+    return;
    }
    else
    {
@@ -234,7 +234,7 @@ namespace GeneXus.Security.API
     AV30Error.gxTpr_Code = 60;
     AV30Error.gxTpr_Message = StringUtil.Format( GeneXus.Programs.genexussecuritycommon.gxdomaingamerrormessages.getDescription(context,AV30Error.gxTpr_Code), "ContentType", "", "", "", "", "", "", "", "");
     AV31Errors.Add(AV30Error, 0);
-    if (true) return;
+    return;
    }
    // This call overwrites AV31Errors through its out parameter, so it runs only when no error
    // was collected above; a method error is then answered below.
@@ -269,7 +269,7 @@ namespace GeneXus.Security.API
      context.wjLoc = "" ;
     }
     returnInSub = true;
-    if (true) return;
+    return;
    }
    else
    {

@@ -109,7 +109,7 @@ namespace GeneXus.Security.API {
 			if ( returnInSub )
 			{
 				cleanup();
-				if (true) return;
+				return;
 			}
 			// The session is validated only when the access code produced no error. This includes
 			// a code found already revoked, which is not an error at this stage.
@@ -120,7 +120,7 @@ namespace GeneXus.Security.API {
 				if ( returnInSub )
 				{
 					cleanup();
-					if (true) return;
+					return;
 				}
 			}
 			if ( AV11CacheRepository.gxTpr_Enabletracing > 0 )
@@ -319,7 +319,7 @@ namespace GeneXus.Security.API {
 							pr_default.execute(3, new Object[] {AV15Now, AV41Sessions_1_repositoryid, AV42Sessions_2_token});
 							pr_default.close(3);
 							pr_default.SmartCacheProvider.SetUpdated("Session");
-							if (true) return;
+							return;
 						}
 					}
 					if ( ! String.IsNullOrEmpty(StringUtil.RTrim( AV33ParentToken)) )
@@ -343,7 +343,7 @@ namespace GeneXus.Security.API {
 						new gamgetuserdata(context ).execute(  AV11CacheRepository,  AV22SesUserGUID,  AV28GAMGetUserDataValid_SDT, ref  AV29User, out  AV13Errors) ;
 						if ( AV13Errors.Count > 0 )
 						{
-							if (true) return;
+							return;
 						}
 						// The security policy expresses the OAuth token lifetime in minutes. Zero
 						// leaves the new expiry at MinValue and skips refresh token renewal, so
@@ -410,7 +410,7 @@ namespace GeneXus.Security.API {
 						AV14GAMOauth20AccessTokenSDT.gxTpr_User_guid = StringUtil.Trim( AV22SesUserGUID);
 						// The normal success path ends here; falling out of the block means an
 						// error was collected.
-						if (true) return;
+						return;
 					}
 				}
 				else
@@ -431,7 +431,7 @@ namespace GeneXus.Security.API {
 			if ( AV29User.gxTpr_Isautoregistereduser )
 			{
 				AV27RefreshToken = "";
-				if (true) return;
+				return;
 			}
 			// A refresh token is issued only when the policy allows at least one renewal. Zero or
 			// a negative value yields an empty refresh token.
