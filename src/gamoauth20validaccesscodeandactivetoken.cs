@@ -147,7 +147,7 @@ namespace GeneXus.Security.API {
 				context.StatusMessage( "GAMTrace-ValidToken &AccessCode:"+MaskSecret( AV8AccessCode));
 			}
 			AV15Now = DateTimeUtil.Now( context);
-			AV38GXLvl30 = 0;
+			AV38GrantFound = 0;
 			/* Using cursor P00ME2 */
 			pr_default.execute(0, new Object[] {AV11CacheRepository.gxTpr_Id, AV8AccessCode, AV10Application.gxTpr_Id});
 			// Only the first matching grant row is used, because the loop breaks after one row.
@@ -166,7 +166,7 @@ namespace GeneXus.Security.API {
 				n907OGUserAppSesToken = P00ME2_n907OGUserAppSesToken[0];
 				A286UserGUID = P00ME2_A286UserGUID[0];
 				n286UserGUID = P00ME2_n286UserGUID[0];
-				AV38GXLvl30 = 1;
+				AV38GrantFound = 1;
 				AV17OGUserAppRevokedDate = A906OGUserAppRevokedDate;
 				AV16OGUserAppExpire = A1032OGUserAppExpire;
 				AV9Token = A907OGUserAppSesToken;
@@ -175,7 +175,7 @@ namespace GeneXus.Security.API {
 			}
 			pr_default.close(0);
 			// No grant matches this repository, code and application: error 291.
-			if ( AV38GXLvl30 == 0 )
+			if ( AV38GrantFound == 0 )
 			{
 				AV12Error = new SdtErrorSDT(context);
 				AV12Error.gxTpr_Code = 291;
@@ -236,7 +236,7 @@ namespace GeneXus.Security.API {
 				context.StatusMessage( "GAMTrace-==ValidToken ++++++") ;
 				context.StatusMessage( "GAMTrace-ValidToken &Token:"+MaskSecret( AV9Token));
 			}
-			AV40GXLvl89 = 0;
+			AV40SessionFound = 0;
 			AV41Sessions_1_repositoryid = AV11CacheRepository.gxTpr_Id;
 			AV42Sessions_2_token = AV9Token;
 			/* Using cursor P00ME4 */
@@ -261,7 +261,7 @@ namespace GeneXus.Security.API {
 				n1127SesExtToken3 = P00ME4_n1127SesExtToken3[0];
 				A1138SesJson = P00ME4_A1138SesJson[0];
 				n1138SesJson = P00ME4_n1138SesJson[0];
-				AV40GXLvl89 = 1;
+				AV40SessionFound = 1;
 				AV22SesUserGUID = StringUtil.Trim( A286UserGUID);
 				AV19SesAppTokenExp = A892SesAppTokenExp;
 				AV30SesOauthScope = StringUtil.Trim( A1085SesOauthScope);
@@ -273,7 +273,7 @@ namespace GeneXus.Security.API {
 				break;
 			}
 			pr_default.close(2);
-			if ( AV40GXLvl89 == 0 )
+			if ( AV40SessionFound == 0 )
 			{
 				AV12Error = new SdtErrorSDT(context);
 				AV12Error.gxTpr_Code = 16;
@@ -556,8 +556,8 @@ namespace GeneXus.Security.API {
 			context.Gx_err = 0;
 		}
 
-		private short AV38GXLvl30 ;
-		private short AV40GXLvl89 ;
+		private short AV38GrantFound ;
+		private short AV40SessionFound ;
 		private short A1083SesOauthTokenMaxRenew ;
 		private int A1RepId ;
 		private int AV41Sessions_1_repositoryid ;

@@ -125,11 +125,11 @@ namespace GeneXus.Security.API
 			// every refresh token is passed straight to the session API.
 			if ( AV9Application.gxTpr_Clientaccessuniquebyuser )
 			{
-				AV25GXLvl6 = 0;
+				AV25GrantFound = 0;
 				/* Using cursor P00M82 */
 				pr_default.execute(0, new Object[] {AV10CacheRepository.gxTpr_Id, AV9Application.gxTpr_Id, AV19RefreshToken});
 				// The cursor selects TOP 1, so this loop reads at most one row. The break makes
-				// that explicit, and AV25GXLvl6 records whether a row was found.
+				// that explicit, and AV25GrantFound records whether a row was found.
 				while ( (pr_default.getStatus(0) != 101) )
 				{
 					A912OGUserAppRefreshToken = P00M82_A912OGUserAppRefreshToken[0];
@@ -145,7 +145,7 @@ namespace GeneXus.Security.API
 					A907OGUserAppSesToken = P00M82_A907OGUserAppSesToken[0];
 					n907OGUserAppSesToken = P00M82_n907OGUserAppSesToken[0];
 					A286UserGUID = P00M82_A286UserGUID[0];
-					AV25GXLvl6 = 1;
+					AV25GrantFound = 1;
 					AV16OGUserAppCode = A901OGUserAppCode;
 					AV17OGUserAppExpire = A1032OGUserAppExpire;
 					AV18OGUserAppRevokedDate = A906OGUserAppRevokedDate;
@@ -155,7 +155,7 @@ namespace GeneXus.Security.API
 				pr_default.close(0);
 				// Code 106 means no active grant matched this repository, application and refresh
 				// token. AV16OGUserAppCode then stays empty, so S111 deletes nothing.
-				if ( AV25GXLvl6 == 0 )
+				if ( AV25GrantFound == 0 )
 				{
 					AV11Error = new SdtErrorSDT(context);
 					AV11Error.gxTpr_Code = 106;
@@ -233,7 +233,7 @@ namespace GeneXus.Security.API
 					AV15Oauth20AccessTokenSDT.gxTpr_User_guid = StringUtil.Trim( AV20Session.gxTpr_User.gxTpr_Guid);
 					if ( AV9Application.gxTpr_Clientaccessuniquebyuser )
 					{
-						AV26GXLvl72 = 0;
+						AV26GrantUpdated = 0;
 						/*
 							INSERT RECORD ON TABLE OauthGrantUserApp
 
@@ -246,14 +246,14 @@ namespace GeneXus.Security.API
 						pr_default.execute(1, new Object[] {n946OGUserAppUpdDate, AV14Now, n947OGUserAppUpdUser, AV20Session.gxTpr_User.gxTpr_Guid, n912OGUserAppRefreshToken, AV20Session.gxTpr_Refreshtoken, n907OGUserAppSesToken, AV20Session.gxTpr_Token, AV10CacheRepository.gxTpr_Id, AV16OGUserAppCode});
 						if ( (pr_default.getStatus(1) != 101) )
 						{
-							AV26GXLvl72 = 1;
+							AV26GrantUpdated = 1;
 						}
 						pr_default.close(1);
 						// This marks the table as changed so cached reads of it are invalidated.
 						pr_default.SmartCacheProvider.SetUpdated("OauthGrantUserApp");
 						// If the update cursor reports no row, error 106 is raised. The token
 						// fields above are already filled even when this error is added.
-						if ( AV26GXLvl72 == 0 )
+						if ( AV26GrantUpdated == 0 )
 						{
 							AV11Error = new SdtErrorSDT(context);
 							AV11Error.gxTpr_Code = 106;
@@ -374,8 +374,8 @@ namespace GeneXus.Security.API
 			context.Gx_err = 0;
 		}
 
-		private short AV25GXLvl6 ;
-		private short AV26GXLvl72 ;
+		private short AV25GrantFound ;
+		private short AV26GrantUpdated ;
 		private int A1RepId ;
 		private long A131AppId ;
 		private String AV19RefreshToken ;
