@@ -446,7 +446,6 @@ namespace GeneXus.Security.API
    AV40HttpResponse = new GeneXus.Http.Server.GxHttpResponse( context);
    AV93Session = new SdtSessionSDT(context);
    AV58UserGUID = "";
-   AV96Pgmname = "AGAMOauth20GetAccessToken";
    /* GeneXus formulas. */
    AV96Pgmname = "AGAMOauth20GetAccessToken";
    context.Gx_err = 0;

@@ -331,10 +331,8 @@ namespace GeneXus.Security.API {
 					}
 					if ( AV13Errors.Count == 0 )
 					{
-						// Validity filter passed to gamgetuserdata; Isactive is set twice to the
-						// same value.
+						// Validity filter passed to gamgetuserdata.
 						AV28GAMGetUserDataValid_SDT.gxTpr_Isdeleted = true;
-						AV28GAMGetUserDataValid_SDT.gxTpr_Isactive = true;
 						AV28GAMGetUserDataValid_SDT.gxTpr_Isactive = true;
 						AV28GAMGetUserDataValid_SDT.gxTpr_Issamenamespace = true;
 						// Like the parent check above, this call overwrites AV13Errors. A user that
